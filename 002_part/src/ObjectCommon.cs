@@ -189,7 +189,7 @@ public class ObjectCommon
             if (tempGo == null)
             {
                 resultList.Clear();
-                UIHelper.log("Can't find Obj:" + tempName);
+                UIHelper.Log("Can't find Obj:" + tempName);
                 break;
             }
             
@@ -201,7 +201,7 @@ public class ObjectCommon
             else
             {
                 resultList.Clear();
-                UIHelper.log("Can't find " + tempComponet + " int " + tempName);
+                UIHelper.Log("Can't find " + tempComponet + " int " + tempName);
                 break;
             }
         }

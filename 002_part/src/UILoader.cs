@@ -170,10 +170,11 @@ public class UILoader
         {
             tname = "Font";
         }
-        // Types other than atlas or font give null at once.
+        // Types other than atlas or font give null at once; atlases and fonts load from
+        // Resources under Atlas/ or Font/.
         if (string.IsNullOrEmpty(tname)) return null;
        
-        return null;
+        return Resources.Load<T>(tname + "/" + name);
     }
     //从UIDataTable里面获取一组资源
     public List<T> GetResources<T>(List<string> names) where T : UnityEngine.Object

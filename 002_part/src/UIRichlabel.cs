@@ -233,15 +233,16 @@ public class UIRichlabel : UIWidget
         }
         if (layoutCallback != null)
         {
-            // The reported width is the width of the first line only. The reported height adds up
+            // The reported width is the width of the widest line. The reported height adds up
             // the raw line heights, so it leaves out the line interval and the 18-unit fallback
             // used for empty lines.
             if (mLineList.Count > 0)
             {
-                float maxLineWidth = mLineList[0].Width;
+                float maxLineWidth = 0;
                 float lineHeight = 0;
                 for (int i = 0; i < mLineList.Count; ++i)
                 {
+                    maxLineWidth = Mathf.Max(maxLineWidth, mLineList[i].Width);
                     lineHeight += mLineList[i].Height;
                 }
                 layoutCallback.Call(this, maxLineWidth, lineHeight, mLineList.Count);
@@ -292,9 +293,7 @@ public class UIRichlabel : UIWidget
 
         int tmpValidCount = validCount;
 
-        // This check tests the index of the last fitting character, not the count. So a run where
-        // only character 0 fits skips the word back-off and space handling.
-        if (realValidCount > 0)
+        if (validCount > 0)
         {
             if (isAlphet(txtNode.text[realValidCount]))
             {
@@ -676,6 +675,7 @@ public class UIRichlabel : UIWidget
 		 
 		currentRichLabel = this;
         mRichNodeList.Clear();
+        mRelayoutByUser = false;
 
         mDirty = false;
         if (!string.IsNullOrEmpty(mText))
@@ -757,8 +757,7 @@ public class UIRichlabel : UIWidget
     }
 
     /// <summary>
-    /// Once any node has a position, this stays true for the life of the label, because nothing
-    /// resets it.
+    /// Once any node has a position, this stays true until Init parses a new text.
     /// </summary>
     private bool mRelayoutByUser = false;
 
