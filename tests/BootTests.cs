@@ -81,4 +81,13 @@ public class BootTests : HostTest
         Assert.Contains("Load assembly failed", run[0]);
         Assert.Null(main.GetComponent("xClientProxy"));
     }
+
+    [Fact]
+    public void CorruptFile_LogsTheInflateErrorThenLoadAssemblyFailed()
+    {
+        Program.WritePacked(Application.streamingAssetsPath + "/misc/android/x3dLogic_base.bytes", new byte[] { 1, 2, 3 });
+        string[] run = Boot();
+        Assert.Contains("Inflate dll error", run[0]);
+        Assert.Contains("Load assembly failed", run[0]);
+    }
 }

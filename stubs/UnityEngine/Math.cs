@@ -59,7 +59,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Max(float a, float b) { return Math.Max(a, b); }
-        public static float Clamp01(float v) { return Math.Clamp(v, 0f, 1f); }
         public static float Round(float f) { return (float)Math.Round(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
     }
