@@ -96,9 +96,11 @@ public class ButtonTests : HostTest
     public void SetState_DoesNothingUntilTheAtlasHasLoaded()
     {
         ExUIButton button = Make(true);
+        button.color = Color.black;
         button.SetState(UIButton.State.Pressed, true);
         Assert.Equal("a", button.sprite.spriteName);
         Frames(1);
+        Assert.Equal(Color.black, button.sprite.color);
         button.SetState(UIButton.State.Pressed, true);
         Assert.Equal("b", button.sprite.spriteName);
     }

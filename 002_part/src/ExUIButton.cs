@@ -418,18 +418,18 @@ public class ExUIButton : UIButton
         if (sp != null && sp.atlas != null)
 	    {
 	        NGUITools.AddWidgetCollider(gameObject);
+	        mBLoaded = true;
             if (enabled)
                 SetState(State.Normal, true);
-	        mBLoaded = true;
 	    }
 	    else if (sp != null)
 	    {
             sp.ResLoadCallback = () =>
 	        {
 	            NGUITools.AddWidgetCollider(sp.gameObject);
+	            mBLoaded = true;
 	            if (enabled)
 	                SetState(State.Normal, true);
-	            mBLoaded = true;
 	        };
 	    }
 	    base.OnInit();
