@@ -22,8 +22,7 @@ public static class Program
         GameObject main = new GameObject("Main");
         main.AddComponent<MainStart>();
         Frames(2);
-        using (StreamReader log = new StreamReader(new FileStream(Application.persistentDataPath + "/debug.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            Console.WriteLine("debug.log: " + log.ReadToEnd().Trim());
+        Console.WriteLine("debug.log: " + ReadLog().Trim());
         Console.WriteLine("Main holds " + main.GetComponent("xClientProxy").GetType().Assembly.GetName().Name + ".xClientProxy");
 
         Console.WriteLine("== A rich label 120 wide ==");
@@ -63,6 +62,15 @@ public static class Program
             Directory.CreateDirectory(Path.GetDirectoryName(dest));
             File.Copy(file, dest, true);
         }
+    }
+
+    /// <summary>The debug.log under persistentDataPath, read while MainStart holds it open; empty if there is none.</summary>
+    public static string ReadLog()
+    {
+        string path = Application.persistentDataPath + "/debug.log";
+        if (!File.Exists(path)) return string.Empty;
+        using (StreamReader r = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            return r.ReadToEnd();
     }
 
     public static void Frames(int count, float deltaTime = 0.05f)

@@ -24,17 +24,10 @@ public class BootTests : HostTest
         Program.WritePacked(folder + "/misc/android/x3dLogic_exe.bytes" + suffix, Program.PackLogic("x3dLogic_exe", message));
     }
 
-    static string ReadLog()
-    {
-        if (!File.Exists(Persistent + "/debug.log")) return string.Empty;
-        using (StreamReader r = new StreamReader(new FileStream(Persistent + "/debug.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            return r.ReadToEnd();
-    }
-
     /// <summary>Starts MainStart as Unity does; gives the new debug.log lines and the console output.</summary>
     string[] Boot()
     {
-        int logged = ReadLog().Length;
+        int logged = Program.ReadLog().Length;
         TextWriter console = Console.Out;
         StringWriter output = new StringWriter();
         Console.SetOut(output);
@@ -46,7 +39,7 @@ public class BootTests : HostTest
             Frames(2);
         }
         finally { Console.SetOut(console); }
-        return new[] { ReadLog().Substring(logged), output.ToString() };
+        return new[] { Program.ReadLog().Substring(logged), output.ToString() };
     }
 
     [Fact]
