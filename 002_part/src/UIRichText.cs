@@ -76,8 +76,9 @@ public class UIRichText : UIRichNode
     static Color ToColor(string hex, Color def)
     {
         if (string.IsNullOrEmpty(hex)) return def;
-        uint v = System.Convert.ToUInt32(hex.TrimStart('#'), 16);
-        if (hex.TrimStart('#').Length <= 6) v = (v << 8) | 0xff;
+        string digits = hex.TrimStart('#');
+        uint v = System.Convert.ToUInt32(digits, 16);
+        if (digits.Length <= 6) v = (v << 8) | 0xff;
         return new Color((v >> 24) / 255f, ((v >> 16) & 0xff) / 255f, ((v >> 8) & 0xff) / 255f, (v & 0xff) / 255f);
     }
 }
