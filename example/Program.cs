@@ -48,11 +48,11 @@ public static class Program
         Console.WriteLine("Lua's clicked = " + LuaScriptMgr.Instance.DoString("return clicked")[0]);
     }
 
-    /// <summary>Points the engine's folders at root: root/Assets (with the shipped Resources), root/StreamingAssets, root/persistent.</summary>
+    /// <summary>Points the engine's folders at root as in Unity's editor: root/Assets (with the shipped Resources), root/Assets/StreamingAssets, root/persistent.</summary>
     public static void UsePaths(string root)
     {
         Application.dataPath = Path.Combine(root, "Assets");
-        Application.streamingAssetsPath = Path.Combine(root, "StreamingAssets");
+        Application.streamingAssetsPath = Path.Combine(Application.dataPath, "StreamingAssets");
         Application.persistentDataPath = Path.Combine(root, "persistent");
         Directory.CreateDirectory(Application.persistentDataPath);
         string resources = Path.Combine(AppContext.BaseDirectory, "Resources");

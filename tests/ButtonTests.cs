@@ -64,6 +64,13 @@ public class ButtonTests : HostTest
         Press(button, false);
         Assert.Equal(1, Clicks());
         Assert.Equal(Vector3.one, button.transform.localScale);
+
+        ExUIButton plain = UIExFrameASprite.Create("plain", root).gameObject.AddComponent<ExUIButton>();
+        plain.BindClickEvent(LuaScriptMgr.Instance.GetLuaFunction("onBtnClick"));
+        plain.DisableScale();
+        Press(plain, true);
+        Press(plain, false);
+        Assert.Equal(2, Clicks());
     }
 
     [Fact]

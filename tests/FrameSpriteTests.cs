@@ -63,6 +63,17 @@ public class FrameSpriteTests : HostTest
     }
 
     [Fact]
+    public void Gray_WithoutAGrayShader_LeavesTheAtlasWithoutAGrayMaterial()
+    {
+        Frames(1);
+        ResCommon.FindShader find = ResCommon.instance.findShader;
+        ResCommon.instance.findShader = name => null;
+        try { sprite.Gray = true; }
+        finally { ResCommon.instance.findShader = find; }
+        Assert.Null(common.grayMaterial);
+    }
+
+    [Fact]
     public void AtlasChange_ReportsTheOldAtlasAndLoadsTheNewOne()
     {
         UIAtlas other = Program.MakeAtlas("other", "x");

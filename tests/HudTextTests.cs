@@ -63,6 +63,15 @@ public class HudTextTests : HostTest
     }
 
     [Fact]
+    public void CallbackRestartingTheHudText_PlaysItAgain()
+    {
+        LuaScriptMgr.Instance.DoString("function onHudLoop() hudLoops = (hudLoops or 0) + 1; if hudLoops < 2 then hudLoop:Restart() end end");
+        LuaScriptMgr.Instance.lua["hudLoop"] = HUDText.begin(Widget("hud"), 0.1f, Line(0, 100), null, null, null, LuaScriptMgr.Instance.GetLuaFunction("onHudLoop"));
+        Step(6);
+        Assert.Equal(2, Count("hudLoops"));
+    }
+
+    [Fact]
     public void CallbackDisablingAHudText_LeavesTheOthersSteppedThatFrame()
     {
         GameObject first = Widget("first");

@@ -112,8 +112,9 @@ public class LookupTests : HostTest
             UIHelper.Log("x={0}", 5);
             UIHelper.LogError("not shown");
             UIHelper.LogWarning("not shown");
+            UIHelper.ErrorShowWindow("bad {text}");
         }
         finally { System.Console.SetOut(console); }
-        Assert.Equal("x=5", output.ToString().Trim());
+        Assert.Equal("x=5" + System.Environment.NewLine + "bad {text}", output.ToString().Trim());
     }
 }

@@ -28,6 +28,9 @@ public class ResourceTests : HostTest
         UITexture tex = root.AddComponent<UITexture>();
         res.getIcon(tex, "icon1", "items/sword/x", null);
         Assert.Equal("icon1", tex.mainTexture.name);
+        Program.WritePacked(Application.dataPath + "/_Resource/Textures/UI/Icon/icon2.png", new byte[0]);
+        res.getIcon(tex, "icon2", "x", null);
+        Assert.Equal("icon2", tex.mainTexture.name);
 
         Program.WritePacked(Application.streamingAssetsPath + "/data/a.bin", new byte[] { 1, 2 });
         Assert.Equal(new byte[] { 1, 2 }, res.readtesInStreamingAsset("data/a.bin"));

@@ -34,7 +34,7 @@ public class RichLabelTests : HostTest
         Frames(2);
 
         Assert.Equal(new[] { "Hi big @-50,12 63", "world@-50,-10 45", "[a]@-5,-10 30", "end@-50,-30 27" }, Placed(rich));
-        Assert.Equal("75.0,56.0,3", Lua("layout"));
+        Assert.Equal("75.0,60.0,3", Lua("layout"));
         UICamera.Notify(Find(rich, "world"), "OnClick", null);
         Assert.Equal("Label:hi", Lua("worldClick"));
 

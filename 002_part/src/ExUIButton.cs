@@ -370,8 +370,7 @@ public class ExUIButton : UIButton
         return goButton;
     }
     /// <summary>
-    /// Both toggles are ignored when there is no TweenScale, so scaling can never be enabled
-    /// without one.
+    /// EnableScale is ignored when there is no TweenScale; DisableScale always turns scaling off.
     /// </summary>
     public void EnableScale()
     {
@@ -384,10 +383,6 @@ public class ExUIButton : UIButton
     }
     public void DisableScale()
     {
-        if (tweenScale == null)
-        {
-            return;
-        }
         mEnableScale = false;
     }
     #endregion

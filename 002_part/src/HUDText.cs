@@ -161,12 +161,13 @@ public class HUDText : MonoBehaviour
         // is sampled after the end and the curves land on their final values before stopping.
         if (time - startTime > duration && lastCurveTime - startTime > duration)
         {
+            // Stopped before the callback, so a callback that restarts this instance keeps it playing.
+            stoped = true;
             if (!callBack && luaCallBack != null)
             {
                 callBack = true;
                 luaCallBack.Call();
             }
-            stoped = true;
             return;
         }
 

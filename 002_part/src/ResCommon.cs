@@ -104,21 +104,23 @@ public class ResCommon
 
         mInstance.readtesInStreamingAsset = delegate(string path)		//读取StreamingAssets文件夹里文件
         {
-            // Resolves relative to the data folder and returns null when the file is missing.
-            string p = Application.dataPath + "/../StreamingAssets/" + path;
+            // Resolves under the streaming-assets folder and returns null when the file is missing.
+            string p = Application.streamingAssetsPath + "/" + path;
             return File.Exists(p) ? File.ReadAllBytes(p) : null;
         };
         mInstance.getIcon = delegate(UITexture t, string n, string p, voidDelegate f)
         {
-            // Keeps the path up to its last slash as the icon subfolder, for example "a/b/c"
-            // becomes "a/b". A path with no slash throws.
-            string stripStr = p.Substring(0, p.LastIndexOf('/'));
-            Texture tc = Resources.LoadAssetAtPath<Texture>("Assets/_Resource/Textures/UI/Icon/" + stripStr + "/" + n + ".png");
+            // Keeps the path up to and with its last slash as the icon subfolder, for example "a/b/c"
+            // becomes "a/b/". A path with no slash gives no subfolder.
+            string stripStr = p.Substring(0, p.LastIndexOf('/') + 1);
+            Texture tc = Resources.LoadAssetAtPath<Texture>("Assets/_Resource/Textures/UI/Icon/" + stripStr + n + ".png");
           
             if (tc != null)
             {
                 t.mainTexture = tc;
             }
+            if (f != null)
+                f();
         };
 
     }

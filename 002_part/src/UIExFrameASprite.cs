@@ -83,7 +83,9 @@ public class UIExFrameASprite : UISprite
 		{
 			// The gray shader is looked up by appending "_Gray" to the normal sprite shader's
 			// name. The material is cached on the atlas and shared by every sprite using it.
-			atlas.grayMaterial = new Material(ResCommon.instance.findShader(atlas.spriteMaterial.shader.name + "_Gray"));
+			// No gray shader leaves the atlas without a gray material.
+			Shader grayShader = ResCommon.instance.findShader(atlas.spriteMaterial.shader.name + "_Gray");
+			atlas.grayMaterial = grayShader != null ? new Material(grayShader) : null;
 			if (atlas.grayMaterial == null)
 				return;
 			atlas.grayMaterial.mainTexture = atlas.texture;

@@ -58,9 +58,9 @@ public class UIHelper{
         }
         else
         {
-            // The message goes through string.Format, so a literal brace in it throws unless args
-            // are given with matching placeholders.
-            UnityEngine.Debug.Log(string.Format(log, args));
+            // The message goes through string.Format only when args are given, so a message with
+            // a literal brace and no args is shown as it is.
+            UnityEngine.Debug.Log(args.Length > 0 ? string.Format(log, args) : log);
         }
     }
 

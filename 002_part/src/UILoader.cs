@@ -149,14 +149,16 @@ public class UILoader
     public void GetIcon(UITexture t, string name, string iconPath, voidDelegate fun)
     {
        
-        // Keeps the directory part of iconPath, for example "a/b/c" gives "a/b". A path without
-        // '/' gives LastIndexOf -1, and Substring then throws.
-        string strPath = iconPath.Substring(0,iconPath.LastIndexOf('/'));
-        Texture te = Resources.LoadAssetAtPath<Texture>("Assets/_Resource/Textures/UI/Icon/"+strPath + "/" + name + ".png");
+        // Keeps the directory part of iconPath with its slash, for example "a/b/c" gives "a/b/". A
+        // path without '/' gives no directory.
+        string strPath = iconPath.Substring(0,iconPath.LastIndexOf('/') + 1);
+        Texture te = Resources.LoadAssetAtPath<Texture>("Assets/_Resource/Textures/UI/Icon/"+strPath + name + ".png");
         if (te != null)
         {
             t.mainTexture = te;
         }
+        if (fun != null)
+            fun();
     }
     //从asset初始化资源数据,initAssetDataCommand
     private T ResourceInstantiate<T>(string name) where T : UnityEngine.Object

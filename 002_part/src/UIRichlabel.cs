@@ -233,9 +233,9 @@ public class UIRichlabel : UIWidget
         }
         if (layoutCallback != null)
         {
-            // The reported width is the width of the widest line. The reported height adds up
-            // the raw line heights, so it leaves out the line interval and the 18-unit fallback
-            // used for empty lines.
+            // The reported width is the width of the widest line. The reported height is the
+            // height the lines take as placed above: each line with the 18-unit fallback for
+            // empty lines, and the line interval between lines.
             if (mLineList.Count > 0)
             {
                 float maxLineWidth = 0;
@@ -243,7 +243,7 @@ public class UIRichlabel : UIWidget
                 for (int i = 0; i < mLineList.Count; ++i)
                 {
                     maxLineWidth = Mathf.Max(maxLineWidth, mLineList[i].Width);
-                    lineHeight += mLineList[i].Height;
+                    lineHeight += (mLineList[i].Height == 0 ? 18 : mLineList[i].Height) + (i > 0 ? mLineInterval : 0);
                 }
                 layoutCallback.Call(this, maxLineWidth, lineHeight, mLineList.Count);
             }

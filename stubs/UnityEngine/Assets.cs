@@ -28,7 +28,7 @@ namespace UnityEngine
         public Shader shader;
         public int renderQueue = -1;
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { this.shader = shader ?? throw new ArgumentNullException("shader"); }
         public Material(Material source)
         {
             name = source.name;
