@@ -114,6 +114,7 @@ public class MainStart : MonoBehaviour {
 			}
 			catch(Exception ex1)
 			{
+				Debug.LogError(string.Format("Load assembly failed; error: {0}", ex1));
 				Log(string.Format("Load assembly failed; error: {0}", ex1));
 			}
 		}
