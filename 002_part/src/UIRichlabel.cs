@@ -219,6 +219,7 @@ public class UIRichlabel : UIWidget
             posY = height;
         }
 
+        float topY = posY;
         for (int i = 0; i < mLineList.Count; ++i)
         {
             mLineList[i].CreateNodeWidget(posX, posY);
@@ -234,16 +235,14 @@ public class UIRichlabel : UIWidget
         if (layoutCallback != null)
         {
             // The reported width is the width of the widest line. The reported height is the
-            // height the lines take as placed above: each line with the 18-unit fallback for
-            // empty lines, and the line interval between lines.
+            // height the lines take as placed above, without the interval after the last line.
             if (mLineList.Count > 0)
             {
                 float maxLineWidth = 0;
-                float lineHeight = 0;
+                float lineHeight = topY - posY - mLineInterval;
                 for (int i = 0; i < mLineList.Count; ++i)
                 {
                     maxLineWidth = Mathf.Max(maxLineWidth, mLineList[i].Width);
-                    lineHeight += (mLineList[i].Height == 0 ? 18 : mLineList[i].Height) + (i > 0 ? mLineInterval : 0);
                 }
                 layoutCallback.Call(this, maxLineWidth, lineHeight, mLineList.Count);
             }
