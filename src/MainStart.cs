@@ -149,7 +149,7 @@ public class MainStart : MonoBehaviour {
 		if(len == -1) // NOTE: inflate dll file error
 		{
 			Debug.LogError ("Inflate dll error");
-			Log (string.Format ("Inflate dll error ", new object[0]));
+			Log ("Inflate dll error ");
 		}
 
 		return buffer1;

@@ -11,7 +11,7 @@ public class ObjectCommon
     public static string ObjectAnimationAssetPath { get { return "Data/object/"; } }
     public static string PlayerAnimationAssetPath { get { return "Data/character/animation/"; } }	//人物animtion
 
-    static System.Collections.Generic.List<object> resultList = new System.Collections.Generic.List<object>();
+    static List<object> resultList = new List<object>();
 
     /// <summary>
     /// Depth-first search that includes inactive objects and the root itself; the first name match

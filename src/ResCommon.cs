@@ -22,7 +22,7 @@ public class ResCommon
     public GetIcon getIcon;
     #endregion
 
-    public delegate UnityEngine.Shader FindShader(string shaderName);
+    public delegate Shader FindShader(string shaderName);
 
     #region 从资源池里查找对象
     public delegate ExUIButton GetButtonFromPool();

@@ -114,8 +114,7 @@ public class UIDepthHelper : UIWidget
     /// </summary>
     public static UIDepthHelper Begin(GameObject obj, bool isShareMaterial = false)
     {
-        UIDepthHelper di = null;
-        di = obj.GetComponent<UIDepthHelper>();
+        UIDepthHelper di = obj.GetComponent<UIDepthHelper>();
         if (di == null) di = obj.AddComponent<UIDepthHelper>();
 
         if (di != null)

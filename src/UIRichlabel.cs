@@ -336,8 +336,8 @@ public class UIRichlabel : UIWidget
 
     private UIRichLine CreateSpriteNode(  UIRichImage imgNode)
     {
-        RichWidget temp_tap = getEmptyWidget(RichWidget.WidgetType.sprite);
-        UIExFrameASprite sprite = temp_tap.sp;
+        RichWidget richWidget = getEmptyWidget(RichWidget.WidgetType.sprite);
+        UIExFrameASprite sprite = richWidget.sp;
 
 
         sprite.AtlasName = imgNode.atlasName;
@@ -359,8 +359,8 @@ public class UIRichlabel : UIWidget
         sprite.ignoreBatch = imgNode.ignoreBatch;
 		// Sprites sit one depth step above the node's depth, and labels two steps, so text draws
 		// over its background image. A depth of -1 means the node has no depth of its own.
-		temp_tap.depth = imgNode.depth == -1 ? 1 : imgNode.depth + 1;
-        int spDepth = temp_tap.depth + depth;
+		richWidget.depth = imgNode.depth == -1 ? 1 : imgNode.depth + 1;
+        int spDepth = richWidget.depth + depth;
         if(sprite.depth != spDepth)
             sprite.depth = spDepth;
 
@@ -385,7 +385,7 @@ public class UIRichlabel : UIWidget
             line = NewLine();
         }
 
-        line.AddNode(temp_tap, info);
+        line.AddNode(richWidget, info);
 
         return line;
     }
@@ -410,8 +410,8 @@ public class UIRichlabel : UIWidget
                 (txtNode.stroke ? "[/s]" : "")
                 );
         
-        RichWidget temp_tap = getEmptyWidget(RichWidget.WidgetType.label);
-        UILabel label = temp_tap.lb;
+        RichWidget richWidget = getEmptyWidget(RichWidget.WidgetType.label);
+        UILabel label = richWidget.lb;
         label.FontName = txtNode.useBitmap ? txtNode.bitmapFontName : txtNode.dynamicFontName;
         label.fontSize = txtNode.fontSize;
         label.SilenceSetText(tmpStringBuilder.ToString());
@@ -422,8 +422,8 @@ public class UIRichlabel : UIWidget
         label.mEffectDistance.x = txtNode.effectSize;
         label.mEffectDistance.y = txtNode.effectSize;
         label.fontSize = txtNode.fontSize;
-        temp_tap.depth = txtNode.depth == -1 ? 2 : txtNode.depth + 2;
-        int lbDepth = temp_tap.depth + depth;
+        richWidget.depth = txtNode.depth == -1 ? 2 : txtNode.depth + 2;
+        int lbDepth = richWidget.depth + depth;
         if(label.depth != lbDepth)
             label.depth = lbDepth;
         label.transform.parent = this.transform;
@@ -455,7 +455,7 @@ public class UIRichlabel : UIWidget
             line = NewLine();
         }
 
-        line.AddNode(temp_tap, info);
+        line.AddNode(richWidget, info);
 
         return line;
         
