@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 1: MainStart.Start loads the packed logic assemblies and adds xClientProxy.</summary>
+/// <summary>MainStart.Start loads the packed logic assemblies and adds xClientProxy.</summary>
 public class BootTests : HostTest
 {
     // MainStart keeps its debug.log open for the process, so every boot here shares one persistent folder.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 5: ExUIButton with Lua callbacks, pressed through UICamera.Notify.</summary>
+/// <summary>ExUIButton with Lua callbacks, pressed through UICamera.Notify.</summary>
 public class ButtonTests : HostTest
 {
     static ButtonTests()

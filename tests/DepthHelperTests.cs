@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 7: UIDepthHelper puts a particle object's renderers into the panel's depth order.</summary>
+/// <summary>UIDepthHelper puts a particle object's renderers into the panel's depth order.</summary>
 public class DepthHelperTests : HostTest
 {
     GameObject fx;

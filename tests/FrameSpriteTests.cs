@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 3: UIExFrameASprite.</summary>
+/// <summary>UIExFrameASprite.</summary>
 public class FrameSpriteTests : HostTest
 {
     UIExFrameASprite sprite;

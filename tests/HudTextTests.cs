@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 6: HUDText, stepped by the host's HUDText.UpdateHudText each frame.</summary>
+/// <summary>HUDText, stepped by the host's HUDText.UpdateHudText each frame.</summary>
 public class HudTextTests : HostTest
 {
     static AnimationCurve Line(float from, float to) { return new AnimationCurve(new Keyframe(0, from, to - from, to - from), new Keyframe(1, to, to - from, to - from)); }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 8: LanguageSelection and the Localization CSV.</summary>
+/// <summary>LanguageSelection and the Localization CSV.</summary>
 public class LanguageTests : HostTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 9 and 10: ObjectCommon and UIHelper.</summary>
+/// <summary>ObjectCommon and UIHelper.</summary>
 public class LookupTests : HostTest
 {
     GameObject Child(GameObject parent, string name)

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 2: ResCommon.instance with UILoader's default bindings.</summary>
+/// <summary>ResCommon.instance with UILoader's default bindings.</summary>
 public class ResourceTests : HostTest
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 4: UIRichlabel, its parser, nodes and lines. Text of size 18 is 9 wide a character.</summary>
+/// <summary>UIRichlabel, its parser, nodes and lines. Text of size 18 is 9 wide a character.</summary>
 public class RichLabelTests : HostTest
 {
     /// <summary>The placed widgets, as "text@x,y w" or "[sprite]@x,y w", top line first.</summary>
