@@ -108,20 +108,7 @@ public class ResCommon
             string p = Application.streamingAssetsPath + "/" + path;
             return File.Exists(p) ? File.ReadAllBytes(p) : null;
         };
-        mInstance.getIcon = delegate(UITexture t, string n, string p, voidDelegate f)
-        {
-            // Keeps the path up to and with its last slash as the icon subfolder, for example "a/b/c"
-            // becomes "a/b/". A path with no slash gives no subfolder.
-            string stripStr = p.Substring(0, p.LastIndexOf('/') + 1);
-            Texture tc = Resources.LoadAssetAtPath<Texture>("Assets/_Resource/Textures/UI/Icon/" + stripStr + n + ".png");
-          
-            if (tc != null)
-            {
-                t.mainTexture = tc;
-            }
-            if (f != null)
-                f();
-        };
+        mInstance.getIcon = UILoader.instance.GetIcon;
 
     }
 
